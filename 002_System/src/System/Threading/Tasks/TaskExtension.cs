@@ -1,0 +1,82 @@
+namespace System.Threading.Tasks {
+  internal class _DelayedTask : Task {
+    TimeSpan _delay;
+    /// <summary>
+    /// Built with a null action; InnerInvoke provides the behaviour instead.
+    /// </summary>
+    internal _DelayedTask (TimeSpan delay) : base (null)
+    {
+      this._delay = delay;
+    }
+
+    internal override void InnerInvoke ()
+    {
+      // Only the first invocation schedules the timer; later calls find the status already Running
+      // and do nothing.
+      if (Status == TaskStatus.Created) {
+        Status = TaskStatus.Running;
+        // Completion and continuations run from AKTimedQueueWorker once DateTime.Now passes now +
+        // _delay.
+        AKTimedQueueWorker.Default.QueueAction(() =>{
+          Status = TaskStatus.RanToCompletion;
+          RunContinuations();
+        }, DateTime.Now + _delay);
+      }
+    }
+  }
+
+  public class _UnwrappedTask<TResult> : Task<TResult> {
+    /// <summary>
+    /// Completes only when the inner task finishes, copying its Result, so this task stands for the
+    /// whole chain.
+    /// </summary>
+    public _UnwrappedTask (Task<Task<TResult>> other) : base (null)
+    {
+      other.ContinueWith (t => {
+        // Reading Result here throws if the outer task produced a null inner task.
+        t.Result.ToString();
+        Task<TResult> tt2 = t.Result;
+        tt2.ContinueWith (ttt => {
+          Result = ttt.Result;
+          Status = TaskStatus.RanToCompletion;
+          RunContinuations ();
+        });
+      });
+    }
+
+    /// <summary>
+    /// Only marks the task Running; completion comes solely from the continuation set up in the
+    /// constructor.
+    /// </summary>
+    internal override void InnerInvoke ()
+    {
+      if (Status == TaskStatus.Created) {
+        Status = TaskStatus.Running;
+      }
+    }
+  }
+
+  public class _UnwrappedTask : Task {
+    /// <summary>
+    /// Same unwrapping as the generic form, but carries no result.
+    /// </summary>
+    public _UnwrappedTask (Task<Task> other) : base (null)
+    {
+      other.ContinueWith (t => {
+        t.Result.ToString();
+        Task tt2 = t.Result;
+        tt2.ContinueWith (ttt => {
+          Status = TaskStatus.RanToCompletion;
+          RunContinuations ();
+        });
+      });
+    }
+
+    internal override void InnerInvoke ()
+    {
+      if (Status == TaskStatus.Created) {
+        Status = TaskStatus.Running;
+      }
+    }
+  }
+}
