@@ -2,13 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using System.Collections.Generic;
-using AKNews;
 
 public class AdNewsController : MonoBehaviour {
 
 	public GameObject image;
 	
-	IList<Article> articles = new List<Article> ();
+	IList<AKNews.Article> articles = new List<AKNews.Article> ();
 
 	int index;
 	Texture2D currentTexture;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Common;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 #pragma warning disable 0618
 

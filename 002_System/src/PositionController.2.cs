@@ -4,7 +4,7 @@ using UnityEngine;
 /// Runs in edit mode too, so Start and Update also move the object while the scene is being edited.
 /// </summary>
 [ExecuteInEditMode]
-public class PositionController : MonoBehaviour
+public partial class PositionController : MonoBehaviour
 {
     public enum locPos { None, UpperLeft, UpperCenter, UpperRight,
         MiddleLeft, MiddleCenter, MiddleRight,
@@ -23,12 +23,6 @@ public class PositionController : MonoBehaviour
     public bool colliderSize;
     public bool inUpdate;
 
-    // Use this for initialization
-    void Start()
-    {
-        SetPosition();
-    }
-	
 	void Update () 
     {
         if (inUpdate)
@@ -41,7 +35,7 @@ public class PositionController : MonoBehaviour
     /// Places the object from a screen anchor plus a local offset of half its size. With None for
     /// either enum, the vector from the previous call is kept, which starts at zero.
     /// </summary>
-    public void SetPosition()
+    public void SetAnchorPosition()
     {
         if (Position == pos.UpperLeft)
         {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PositionController : MonoBehaviour {
+public partial class PositionController : MonoBehaviour {
 
 	public string side;
 	public bool centerX;
@@ -13,8 +13,16 @@ public class PositionController : MonoBehaviour {
 		SetPosition ();
 	}
 
+	/// <summary>
+	/// With side set, the side and centre layout below; without it, the anchor layout of SetAnchorPosition.
+	/// </summary>
 	public void SetPosition ()
 	{
+		if (string.IsNullOrEmpty (side)) {
+			SetAnchorPosition ();
+			return;
+		}
+
 		// Screen half-width scaled by aspect is used as the Y base, and half-height as the X base,
 		// so positions are laid out with X and Y swapped.
 		float cYPos = (-Screen.width / 2) * Camera.main.aspect;
@@ -44,8 +52,7 @@ public class PositionController : MonoBehaviour {
 		float cXPos1 = p2.x + p1.x;
 
 		Vector3 position = transform.localPosition;
-		// An unknown or empty side leaves the position unchanged; side must not be null because
-		// ToLower is called on it.
+		// An unknown side leaves the position unchanged.
 		switch (side.ToLower ()) {
 		case "left":
 			position.y = cYPos - cYPos * Camera.main.aspect + offsetY;
