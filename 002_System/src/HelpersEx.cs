@@ -28,9 +28,9 @@ public static class HelpersEx
             int x2 = data.Count-1;
         
             while(true){
-                // Stops at the first point whose key is below x, or at the last segment; results
+                // Stops at the first segment whose end key reaches x, or at the last segment; results
                 // outside the table are clamped to the end values by ClampLerp.
-                if(data[x0].Key<x || x1==x2){
+                if(data[x1].Key>=x || x1==x2){
                     float r =ClampLerp(data[x0].Key,data[x0].Value,data[x1].Key,data[x1].Value,x);
                     return r;
                 }

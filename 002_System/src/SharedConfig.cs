@@ -139,13 +139,13 @@ public class SharedConfig : AKConfig
         {
             int toReturn = 4;
 
-            // If parsing fails, TryParse sets toReturn to 0, so a bad value yields 0, not 4.
+            // A value that does not parse gives 4.
             if (int.TryParse(ReviewSessionCount, out toReturn))
             {
                 return toReturn;
             }
 
-            return toReturn;
+            return 4;
 
         }
     }

@@ -51,9 +51,14 @@ public class SkewAnimator : MonoBehaviour
 
 
 
+    void Update()
+    {
+        ApplySkew();
+    }
+
     void ApplySkew()
     {
-       	// Recomputes only when the angle changes. Nothing in this class calls ApplySkew.
+       	// Recomputes only when the angle changes.
        	if (skewAngle == prevSkewAngle) return;
 		prevSkewAngle = skewAngle;
 		
