@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Text.Json;
 
 /// <summary>
@@ -23,19 +21,12 @@ public static class AKJson
     }
 
     /// <summary>
-    /// Writes dictionaries as objects, other enumerables as arrays, and strings, numbers (enums
-    /// too), bools and null as themselves; anything else as its invariant string form.
+    /// Writes dictionaries as objects, other collections as arrays, and strings, numbers, bools and
+    /// null as themselves.
     /// </summary>
     public static string Encode(object value)
     {
-        using (var stream = new MemoryStream())
-        {
-            using (var writer = new Utf8JsonWriter(stream))
-            {
-                Write(writer, value);
-            }
-            return System.Text.Encoding.UTF8.GetString(stream.ToArray());
-        }
+        return JsonSerializer.Serialize(value);
     }
 
     /// <summary>
@@ -82,71 +73,6 @@ public static class AKJson
                 return false;
             default:
                 return null;
-        }
-    }
-
-    static void Write(Utf8JsonWriter writer, object value)
-    {
-        switch (Convert.GetTypeCode(value))
-        {
-            case TypeCode.Empty:
-            case TypeCode.DBNull:
-                writer.WriteNullValue();
-                return;
-            case TypeCode.Boolean:
-                writer.WriteBooleanValue((bool)value);
-                return;
-            case TypeCode.SByte:
-            case TypeCode.Byte:
-            case TypeCode.Int16:
-            case TypeCode.UInt16:
-            case TypeCode.Int32:
-            case TypeCode.UInt32:
-            case TypeCode.Int64:
-                writer.WriteNumberValue(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-                return;
-            case TypeCode.UInt64:
-                writer.WriteNumberValue((ulong)value);
-                return;
-            case TypeCode.Decimal:
-                writer.WriteNumberValue((decimal)value);
-                return;
-            case TypeCode.Single:
-            case TypeCode.Double:
-                double number = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                if (double.IsNaN(number) || double.IsInfinity(number))
-                    writer.WriteNullValue();
-                else
-                    writer.WriteNumberValue(number);
-                return;
-            case TypeCode.Char:
-            case TypeCode.String:
-                writer.WriteStringValue(value.ToString());
-                return;
-        }
-
-        var dictionary = value as IDictionary;
-        var enumerable = value as IEnumerable;
-        if (dictionary != null)
-        {
-            writer.WriteStartObject();
-            foreach (DictionaryEntry entry in dictionary)
-            {
-                writer.WritePropertyName(Convert.ToString(entry.Key, CultureInfo.InvariantCulture));
-                Write(writer, entry.Value);
-            }
-            writer.WriteEndObject();
-        }
-        else if (enumerable != null)
-        {
-            writer.WriteStartArray();
-            foreach (var item in enumerable)
-                Write(writer, item);
-            writer.WriteEndArray();
-        }
-        else
-        {
-            writer.WriteStringValue(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
     }
 }

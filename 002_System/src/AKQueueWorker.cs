@@ -11,8 +11,6 @@ public class AKQueueWorker
 
     public AKQueueWorker(int threadCount)
     {
-        if (threadCount < 1)
-            throw new ArgumentOutOfRangeException("threadCount");
         for (int i = 0; i < threadCount; i++)
         {
             var thread = new Thread(Work);
@@ -24,8 +22,6 @@ public class AKQueueWorker
 
     public void QueueAction(Action action)
     {
-        if (action == null)
-            throw new ArgumentNullException("action");
         lock (actions)
         {
             actions.Enqueue(action);

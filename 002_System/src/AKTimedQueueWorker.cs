@@ -23,8 +23,6 @@ public class AKTimedQueueWorker
 
     public void QueueAction(Action action, DateTime time)
     {
-        if (action == null)
-            throw new ArgumentNullException("action");
         lock (pending)
         {
             int index = pending.Count;
