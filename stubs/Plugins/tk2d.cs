@@ -11,6 +11,7 @@ public class tk2dBaseSprite : MonoBehaviour
 	public bool FlipX;
 	/// <summary>The name last given to SetSprite.</summary>
 	public string spriteName;
+	Mesh mesh;
 
 	public Color color { get { return _color; } set { _color = value; } }
 	public Vector3 scale
@@ -26,8 +27,8 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		var filter = GetComponent<MeshFilter>();
 		if (filter == null) return;
-		if (filter.sharedMesh == null) filter.sharedMesh = new Mesh();
-		filter.sharedMesh.vertices = new[] { new Vector3(-_scale.x / 2, -_scale.y / 2, 0), new Vector3(_scale.x / 2, _scale.y / 2, 0) };
+		if (mesh == null) filter.sharedMesh = mesh = new Mesh();
+		mesh.vertices = new[] { new Vector3(-_scale.x / 2, -_scale.y / 2, 0), new Vector3(_scale.x / 2, _scale.y / 2, 0) };
 	}
 
 	public void SetSprite(string name) { spriteName = name; }

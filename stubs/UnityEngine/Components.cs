@@ -137,7 +137,8 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		public Mesh sharedMesh;
+		[SerializeField] Mesh m_Mesh;
+		public Mesh sharedMesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } }
 		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
 	}
 
@@ -152,13 +153,13 @@ namespace UnityEngine
 			set { m_Material = value; }
 		}
 
-		/// <summary>The mesh's bounds in world space, or a unit square at the object without one.</summary>
+		/// <summary>The mesh's bounds in world space, or a unit square at an object without a mesh filter.</summary>
 		public Bounds bounds
 		{
 			get
 			{
 				var filter = GetComponent<MeshFilter>();
-				Bounds local = filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, new Vector3(1, 1, 0));
+				Bounds local = filter != null ? filter.sharedMesh.bounds : new Bounds(Vector3.zero, new Vector3(1, 1, 0));
 				var b = new Bounds(transform.TransformPoint(local.min), Vector3.zero);
 				b.Encapsulate(transform.TransformPoint(local.max));
 				return b;
