@@ -3,6 +3,7 @@
 // a clean engine (the stand-in is static, so the tests run one at a time) and game state.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -33,7 +34,14 @@ public abstract class GameTest
 		SetStatic(typeof(MenuController), "isAdShowed", false);
 		MenuController.loadingFromLogoScene = false;
 		MenuController.diffLevel = 7;
+		SetStatic(typeof(FlurryController), "isInit", false);
+		AKAppStore.AllProducts = null;
+		var mainThreadTasks = typeof(UnityTaskScheduler).GetNestedType("InternalTaskScheduler", BindingFlags.NonPublic).GetField("scheduledTasks").GetValue(null);
+		mainThreadTasks.GetType().GetMethod("Clear").Invoke(mainThreadTasks, null);
+		serverMark = File.Exists(EventLog) ? new FileInfo(EventLog).Length : 0;
 	}
+
+	readonly long serverMark;
 
 	protected static void SetStatic(Type type, string field, object value)
 	{
@@ -53,12 +61,20 @@ public abstract class GameTest
 		return true;
 	}
 
-	protected static bool ServerLogged(string part)
+	/// <summary>What the FMP stand-in logged since this test began. Every FMP client's sender waits on one
+	/// auto-reset handle and a set wakes only one, so with the extra clients that tests make, each read
+	/// wakes one more.</summary>
+	protected string ServerEvents()
 	{
-		if (!File.Exists(EventLog)) return false;
-		using (var reader = new StreamReader(new FileStream(EventLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-			return reader.ReadToEnd().Contains(part);
+		((EventWaitHandle)typeof(FMPClient).GetField("EventsWait", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Set();
+		if (!File.Exists(EventLog)) return string.Empty;
+		using (var log = new FileStream(EventLog, FileMode.Open, FileAccess.Read, FileShare.ReadWrite) { Position = serverMark })
+			return new StreamReader(log).ReadToEnd();
 	}
+
+	protected bool ServerLogged(string part) { return ServerEvents().Contains(part); }
+	protected static int LogCount(string part) { return Host.Log.Count(l => l.Contains(part)); }
+	protected static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }
 
 	protected static GameObject MainCamera()
 	{
