@@ -157,7 +157,7 @@ public class TrainGeneratorController : MonoBehaviour
       }
     }
     // go stays null if no template is named train_<colour>.
-    var t = go.GetComponent<TrainController>();
+    var t = go.GetComponentInChildren<TrainController>();
     t.TrainColor = color;
     gameColors.Add(color);
     // New trains go to index 0, pushing existing trains one slot along.
