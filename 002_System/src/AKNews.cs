@@ -26,7 +26,7 @@ public class AKNews
         this.storeName = storeName;
         this.language = language;
         // Read here, on the main thread, as Unity allows.
-        imageFolder = Path.Combine(Path.Combine(Application.temporaryCachePath, "News"), SafeName(storeName));
+        imageFolder = Path.Combine(Path.Combine(Application.temporaryCachePath, "News"), storeName);
     }
 
     /// <summary>
@@ -74,10 +74,7 @@ public class AKNews
                     Debug.LogWarning("AKNews.UpdateNews(): timed out for " + storeName);
                     return;
                 }
-                var items = AKJson.Decode(Encoding.UTF8.GetString(data)) as IList;
-                if (items == null)
-                    throw new FormatException("the announcements are not a JSON array");
-
+                var items = (IList)AKJson.Decode(Encoding.UTF8.GetString(data));
                 Directory.CreateDirectory(imageFolder);
                 var updated = new List<Article>();
                 foreach (var item in items)
@@ -96,48 +93,23 @@ public class AKNews
     }
 
     /// <summary>
-    /// Saves the image of one announcement and gives its article, or null (logged) when the
-    /// entry is incomplete or its image fails.
+    /// Saves the image of one announcement and gives its article, or null (logged) when the image
+    /// fails.
     /// </summary>
     Article SaveArticle(IDictionary item)
     {
-        string id = item == null ? null : Text(item, "Id");
-        string image = item == null ? null : Text(item, "Image");
-        if (string.IsNullOrEmpty(id) || string.IsNullOrEmpty(image))
-        {
-            Debug.LogWarning("AKNews: skipped an announcement without Id or Image");
-            return null;
-        }
+        string id = item["Id"].ToString();
         try
         {
-            byte[] bytes = fmp.DownloadImage(image);
-            if (bytes == null || bytes.Length == 0)
-                throw new IOException("no image data");
-            string filename = Path.Combine(imageFolder, SafeName(id));
-            File.WriteAllBytes(filename, bytes);
-            return new Article(id, Text(item, "Url"), filename);
+            string filename = Path.Combine(imageFolder, id);
+            File.WriteAllBytes(filename, fmp.DownloadImage(item["Image"].ToString()));
+            return new Article(id, item["Url"].ToString(), filename);
         }
         catch (Exception ex)
         {
             Debug.LogWarning("AKNews: skipped article " + id + ": " + ex.GetBaseException().Message);
             return null;
         }
-    }
-
-    static string Text(IDictionary item, string key)
-    {
-        return item.Contains(key) && item[key] != null ? item[key].ToString() : null;
-    }
-
-    /// <summary>
-    /// Keeps letters, digits, '-' and '_', so the name stays inside its folder.
-    /// </summary>
-    static string SafeName(string name)
-    {
-        var safe = new StringBuilder();
-        foreach (char c in name ?? string.Empty)
-            safe.Append(char.IsLetterOrDigit(c) || c == '-' || c == '_' ? c : '_');
-        return safe.Length > 0 ? safe.ToString() : "_";
     }
 
     public class Article
