@@ -194,7 +194,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isPlaying { get { return playing != null; } }
 		public bool Play() { return Play(clip.name); }
 		public bool Play(string name)
 		{

@@ -62,7 +62,7 @@ namespace UnityEngine
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None, Escape, Return, Space, Menu }
+	public enum KeyCode { None, Escape }
 
 	public struct Touch
 	{
@@ -151,8 +151,6 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
 		public static void SetString(string key, string value) { Set(key, 's', value); }
-		public static bool HasKey(string key) { lock (sync) return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { lock (sync) Values.Remove(key); }
 		public static void DeleteAll() { lock (sync) Values.Clear(); }
 		public static void Save() { lock (sync) File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
 	}
