@@ -126,7 +126,7 @@ public class GameScenesTests : GameTest
 	}
 
 	[Fact]
-	public void ColourArrowsWrapWithinTheLevelAndTheRandomColourStaysInIt()
+	public void ColourArrowsWrapWithinTheLevelAndTheDiceThrowsEveryColourOfIt()
 	{
 		var pictures = ColorGameScene();
 		Host.Frame();
@@ -146,7 +146,7 @@ public class GameScenesTests : GameTest
 
 		var palette = Make<PaletteController>("Palette");
 		var picked = Enumerable.Range(0, 300).Select(i => { palette.SceneRndColor(); return GameColors.CurrentColor; });
-		Assert.All(picked, c => Assert.InRange((int)c, 0, 6));
+		Assert.Equal(AllColours.Take(7), picked.Distinct().OrderBy(c => c));
 	}
 
 	static GameObject TrainPrefab(Colors colour, GameObject puff) => Host.Prefab(() =>

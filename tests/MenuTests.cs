@@ -95,26 +95,17 @@ public class MenuTests : GameTest
 		return Find<ParentSplashController>();
 	}
 
-	/// <summary>The camera of a game scene with its banner holder, which starts hidden.</summary>
+	/// <summary>The camera of a game scene with its banner holder, which starts hidden; the ad view is
+	/// made anew for the screen at hand.</summary>
 	static CameraController BannerCamera(out GameObject adNews)
 	{
+		SetStatic(typeof(SharedConfig), "_advertisement", null);
 		var camera = MainCamera();
 		adNews = Child("AdNews", camera.transform);
 		adNews.SetActive(false);
 		var controller = camera.AddComponent<CameraController>();
 		controller.adNews = adNews;
 		return controller;
-	}
-
-	/// <summary>The ad network's answer for a leaderboard banner (the Android stand-in gives 0 x 0).</summary>
-	static void WithBannerSize(Action test)
-	{
-		var state = SharedConfig.Advertisement.GetState();
-		var old = new Dictionary<string, string>(state);
-		state["width"] = "728";
-		state["height"] = "90";
-		try { test(); }
-		finally { state["width"] = old["width"]; state["height"] = old["height"]; }
 	}
 
 	/// <summary>Holds the key down for that long.</summary>
@@ -210,22 +201,19 @@ public class MenuTests : GameTest
 	public void NewsBannerFillsTheBannerStripAndOpensItsArticle()
 	{
 		Arrived(SharedConfig.newsBanner);
-		WithBannerSize(() =>
-		{
-			GameObject adNews;
-			BannerCamera(out adNews);
-			var banner = adNews.AddComponent<AdNewsController>();
-			(banner.image = Child("Image", adNews.transform)).AddComponent<MeshRenderer>();
-			Host.Frames(2);
-			Assert.True(banner.image.activeInHierarchy);
-			Assert.Equal(64, banner.image.renderer.material.mainTexture.width);
-			var camera = Camera.main;
-			float strip = 2 * camera.orthographicSize * 90 / 768;
-			Assert.Equal(strip, banner.image.transform.lossyScale.y, 4);
-			Assert.Equal(camera.transform.position.y - camera.orthographicSize + strip / 2, banner.image.transform.position.y, 4);
-			banner.OnUrl();
-			Assert.Contains(Opened().Single(), SharedConfig.newsBanner.Articles.Select(a => a.Url));
-		});
+		GameObject adNews;
+		BannerCamera(out adNews);
+		var banner = adNews.AddComponent<AdNewsController>();
+		(banner.image = Child("Image", adNews.transform)).AddComponent<MeshRenderer>();
+		Host.Frames(2);
+		Assert.True(banner.image.activeInHierarchy);
+		Assert.Equal(64, banner.image.renderer.material.mainTexture.width);
+		var camera = Camera.main;
+		float strip = 2 * camera.orthographicSize * 90 / 768;
+		Assert.Equal(strip, banner.image.transform.lossyScale.y, 4);
+		Assert.Equal(camera.transform.position.y - camera.orthographicSize + strip / 2, banner.image.transform.position.y, 4);
+		banner.OnUrl();
+		Assert.Contains(Opened().Single(), SharedConfig.newsBanner.Articles.Select(a => a.Url));
 	}
 
 	[Fact]
@@ -384,28 +372,38 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void EachSceneShownAndEachParentZoneActionIsLoggedOnTheServer()
+	{
+		OpenParentZone().OpenFacebook();
+		Host.Scene("MainMenu", () => { MainCamera(); Add<AudioSource>("Audio").gameObject.AddComponent<AudioManager>(); });
+		Application.LoadLevel("MainMenu");
+		Host.Frame();
+		Assert.True(WaitFor(() => Regex.IsMatch(ServerEvents(), @"eventName=View clientTime=\d+ eventParam=Scene##MainMenu")
+			&& Regex.IsMatch(ServerEvents(), @"eventName=UserAction clientTime=\d+ eventParam=MainMenu\.ForParents\.Facebook\(ParentSplashController\)")));
+	}
+
+	[Fact]
 	public void WithoutAnAdTheNewsBannerGetsAStripBelowTheGameButBuyersGetNone()
 	{
-		WithBannerSize(() =>
-		{
-			var corner = Add<PositionController>("Corner");
-			corner.Position = PositionController.pos.UpperRight;
-			GameObject adNews;
-			var camera = BannerCamera(out adNews);
-			Host.Frame();
-			float size = 768f / (768 - 90);
-			Assert.True(adNews.activeSelf);
-			Assert.Equal(size, Camera.main.orthographicSize, 4);
-			Assert.Equal(1 - size, camera.transform.position.y, 4);
-			Assert.Equal(1024f / 768 * size, corner.transform.position.x, 4);
+		Host.ScreenSize(1280, 800);
+		var corner = Add<PositionController>("Corner");
+		corner.Position = PositionController.pos.UpperRight;
+		GameObject adNews;
+		var camera = BannerCamera(out adNews);
+		Host.Frame();
+		float size = 800f / (800 - 90);
+		Assert.True(adNews.activeSelf);
+		Assert.True(Host.Logged("AdView.setVisibility(8)"));
+		Assert.Equal(size, Camera.main.orthographicSize, 4);
+		Assert.Equal(1 - size, camera.transform.position.y, 4);
+		Assert.Equal(1280f / 800 * size, corner.transform.position.x, 4);
 
-			Host.Reset();
-			PurchaseManager.fullVersion = true;
-			BannerCamera(out adNews);
-			Host.Frame();
-			Assert.False(adNews.activeSelf);
-			Assert.Equal(1, Camera.main.orthographicSize);
-		});
+		Host.Reset();
+		PurchaseManager.fullVersion = true;
+		BannerCamera(out adNews);
+		Host.Frame();
+		Assert.False(adNews.activeSelf);
+		Assert.Equal(1, Camera.main.orthographicSize);
 	}
 
 	[Fact]

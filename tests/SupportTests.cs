@@ -288,12 +288,30 @@ public class SupportTests : GameTest
 		Assert.True(Host.Logged("Application.CaptureScreenshot: train.png"));
 		Assert.True(Host.Logged("Android: by.rallenex.share.ShareDialog.Share(" + Activity + ", " + Path.Combine(Application.persistentDataPath, "train.png") + ", Look at my train!)"));
 
-		AndroidJavaObject.Classes["android.content.Intent"] = (o, m, args) => m.StartsWith("get ") ? "Intent." + m.Substring(4) : null;
 		AndroidShare.SendEmailIntent("support@example.com", "Bug Report", "<b>Hello</b>", true);
 		const string intent = "Android: android.content.Intent.";
-		foreach (var call in new[] { intent + "<init>(Intent.ACTION_SEND)", intent + "setType(text/html)", intent + "putExtra(Intent.EXTRA_SUBJECT, Bug Report)",
-			intent + "putExtra(Intent.EXTRA_TEXT, android.text.Html.fromHtml())", Activity + ".startActivity(android.content.Intent)" })
+		foreach (var call in new[] { intent + "<init>(android.intent.action.SEND)", intent + "setType(text/html)", intent + "putExtra(android.intent.extra.EMAIL, [support@example.com])",
+			intent + "putExtra(android.intent.extra.SUBJECT, Bug Report)", intent + "putExtra(android.intent.extra.TEXT, android.text.Html.fromHtml())", Activity + ".startActivity(android.content.Intent)" })
 			Assert.True(Host.Logged(call), call);
+	}
+
+	[Fact]
+	public void SpritesWanderingInLocalSpaceStayWithinTheirBoundsUnderAMovedParent()
+	{
+		var parent = new GameObject("Parent");
+		parent.transform.position = new Vector3(5, 3, 0);
+		var sprite = Add<SpriteMovement>("Sprite", parent.transform);
+		sprite.transform.localPosition = Vector3.zero;
+		sprite.localPosition = true;
+		sprite.maxSpeed = 2;
+		sprite.minBounds = new Vector3(-1, -1, 0);
+		sprite.maxBounds = new Vector3(1, 1, 0);
+		for (int i = 0; i < 150; i++)
+		{
+			Host.Frame();
+			Assert.InRange(sprite.transform.localPosition.x, -1, 1);
+			Assert.InRange(sprite.transform.localPosition.y, -1, 1);
+		}
 	}
 
 	[Fact]

@@ -33,6 +33,7 @@ public class AndroidShare
                 {
                     intentObject.Call<AndroidJavaObject>("setType", "message/rfc822");
                 }
+                intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_EMAIL"), new string[] { email });
                 intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subject);
 
                 if (isHTML)

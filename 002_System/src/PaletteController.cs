@@ -90,8 +90,8 @@ public class PaletteController : MonoBehaviour
 	
 	public void SceneRndColor()
 	{
-		// The integer Range excludes its maximum, so diffLevel 7 picks a colour from 0 to 5.
-		LoadColorGameScene((GameColors.Colors)(UnityEngine.Random.Range(0, MenuController.diffLevel - 1)));
+		// The integer Range excludes its maximum, so diffLevel 7 picks a colour from 0 to 6.
+		LoadColorGameScene((GameColors.Colors)(UnityEngine.Random.Range(0, MenuController.diffLevel)));
 	}
 	
 	public void SceneMainMenu()

@@ -18,7 +18,7 @@ public class SpriteMovement : MonoBehaviour
   private void Start()
   {
     
-    newPosition = transform.position;
+    newPosition = localPosition ? transform.localPosition : transform.position;
   }
   
   private void Update()

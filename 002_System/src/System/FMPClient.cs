@@ -177,8 +177,8 @@ using System.Collections;
         }
         public void LogEventStart(string eventName, params string[] eventParams) { }
         public void LogEventEnd(string eventName, params string[] eventParams) { }
-        public void LogUserAction(params string[] eventParams) { }
-        public void LogView(params string[] eventParams) { }
+        public void LogUserAction(params string[] eventParams) { LogEvent("UserAction", eventParams); }
+        public void LogView(params string[] eventParams) { LogEvent("View", eventParams); }
         public bool DownloadConfig(double timeout, Action<string> onComplete)
         {
             var postData = string.Format("http://analytics.example/FMP/ApplicationSettingsJson?ApplicationId={0}&ClientId={1}", ApplicationId, ClientId);
