@@ -221,6 +221,15 @@ public class GameScenesTests : GameTest
 		TrainScene();
 		Host.Seconds(2.5f);
 		Assert.All(All<TrainGameItem>(), i => Assert.Equal(i.ItemColor + "_" + i.Id, Sprite(i)));
+		// a touch the system cancels lets go of the item, which the next drag takes up again
+		var first = All<TrainGameItem>().First(i => All<TrainController>().Any(t => t.TrainColor == i.ItemColor));
+		Vector2 at = Host.ScreenPoint(first.gameObject);
+		Host.Touches(new Touch { position = at, phase = TouchPhase.Began });
+		Host.Frame();
+		Host.Touches(new Touch { position = at, phase = TouchPhase.Canceled });
+		Host.Frame();
+		Host.Touches();
+		Assert.False(first.GetComponent<Dragging>().heldDown);
 		GameObject full = null;
 		for (int drags = 0; ScoreController.TotalCount() == 0 && drags < 9; drags++)
 		{

@@ -404,6 +404,25 @@ public class MenuTests : GameTest
 		Host.Frame();
 		Assert.False(adNews.activeSelf);
 		Assert.Equal(1, Camera.main.orthographicSize);
+
+		// without an ad unit id there is no ad view: the news banner, and no strip
+		Host.Reset();
+		PurchaseManager.fullVersion = false;
+		string admob = SharedConfig.Instance.AdmobID;
+		SharedConfig.Instance.AdmobID = "";
+		try
+		{
+			BannerCamera(out adNews);
+			SharedConfig.Advertisement.GetState().Clear();
+			Host.Frame();
+			Assert.True(adNews.activeSelf);
+			Assert.Equal(1, Camera.main.orthographicSize);
+			Assert.False(Host.Logged("Exception"));
+		}
+		finally
+		{
+			SharedConfig.Instance.AdmobID = admob;
+		}
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -20,7 +21,10 @@ public class ServicesTests : GameTest
 		WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
 		try
 		{
-			new FMPClient("QueueTest", "first-run").LogEvent("Coloured", "red");
+			var client = new FMPClient("QueueTest", "first-run");
+			client.LogEvent("Coloured", "red");
+			// the sender does not keep the process alive
+			Assert.True(((Thread)typeof(FMPClient).GetField("EventThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client)).IsBackground);
 			var saved = (IEnumerable)AKJson.Decode(File.ReadAllText(Path.Combine(Application.temporaryCachePath, "FMPClient", "QueueTest")));
 			Assert.Contains(saved.Cast<IDictionary>(), e => (string)e["eventName"] == "Coloured");
 		}

@@ -130,6 +130,7 @@ public class SupportTests : GameTest
 		Host.Seconds(0.15f);
 		Assert.InRange(fadeIn.color.a, 0.2f, 0.4f);
 		Assert.Equal(1, fadeOut.color.a);
+		Assert.DoesNotContain("tint", done);
 		Host.Seconds(0.7f);
 		Assert.Equal(new[] { "in", "out", "text", "tint" }, done.OrderBy(s => s));
 		// within one frame's step of the target
@@ -244,6 +245,26 @@ public class SupportTests : GameTest
 		Assert.True(SpinWait.SpinUntil(() => failed.IsCompleted, 5000));
 		Assert.Equal(System.Threading.Tasks.TaskStatus.Faulted, failed.Status);
 		Assert.Same(boom, failed.Exception.InnerException);
+
+		var after = failed.ContinueWith(t => t.Exception.InnerException);
+		var unwrapped = Tasks.TaskExtensions.Unwrap(Tasks.Task.Run(() => Tasks.Task.Factory.StartNew<int>(() => { throw boom; })));
+		Assert.True(SpinWait.SpinUntil(() => after.IsCompleted && unwrapped.IsCompleted, 5000));
+		Assert.Same(boom, after.Result);
+		Assert.Same(boom, unwrapped.Exception.InnerException);
+	}
+
+	[Fact]
+	public void ContinuationsAddedWhileTheTaskFinishesAllRun()
+	{
+		var continuations = new List<Tasks.Task<int>>();
+		for (int i = 0; i < 3000; i++)
+		{
+			var task = Tasks.Task.Run(() => { });
+			for (int j = 0; j < 4; j++)
+				continuations.Add(task.ContinueWith(t => t.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ? 1 : 0));
+		}
+		Assert.True(SpinWait.SpinUntil(() => continuations.All(c => c.IsCompleted), 10000));
+		Assert.All(continuations, c => Assert.Equal(1, c.Result));
 	}
 
 	[Fact]

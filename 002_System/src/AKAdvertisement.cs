@@ -44,7 +44,8 @@ public class AKAdvertisement
         get
         {
             int i = 0;
-            return (int.TryParse(GetState()["width"], out i) ? i : i);
+            string s;
+            return GetState().TryGetValue("width", out s) && int.TryParse(s, out i) ? i : 0;
         }
     }
 
@@ -53,7 +54,8 @@ public class AKAdvertisement
         get
         {
             int i = 0;
-            return (int.TryParse(GetState()["height"], out i) ? i : i);
+            string s;
+            return GetState().TryGetValue("height", out s) && int.TryParse(s, out i) ? i : 0;
         }
     }
 
@@ -68,14 +70,14 @@ public class AKAdvertisement
     private static Dictionary<string, string> states = new Dictionary<string, string>();
     public void Init(Dictionary<string, string> options, string adBannerContentProvider)
     {
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+
         if (string.IsNullOrEmpty(options["admob"]))
         {
             return;
         }
         pubId = options["admob"];
-
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
         AndroidJavaObject resources = currentActivity.Call<AndroidJavaObject>("getResources");
         AndroidJavaObject metrics = resources.Call<AndroidJavaObject>("getDisplayMetrics");
@@ -180,7 +182,8 @@ public class AKAdvertisement
                 isReceiveAd = false;
                 if (layout != null)
                 {
-                    layout.Call("removeViewInLayout", adView);
+                    layout.Call<AndroidJavaObject>("getParent").Call("removeView", layout);
+                    adView.Call("destroy");
                 }
             }
         }));

@@ -10,11 +10,12 @@ public class AndroidShare
         {
             using (AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
-                AndroidJavaObject share = new AndroidJavaObject("by.rallenex.share.ShareDialog");
-
-                Application.CaptureScreenshot(filename);
-                var path = Path.Combine(Application.persistentDataPath, filename);
-                share.Call("Share", currentActivity, path, text);
+                using (AndroidJavaObject share = new AndroidJavaObject("by.rallenex.share.ShareDialog"))
+                {
+                    Application.CaptureScreenshot(filename);
+                    var path = Path.Combine(Application.persistentDataPath, filename);
+                    share.Call("Share", currentActivity, path, text);
+                }
             }
         }
     }

@@ -41,7 +41,9 @@ public class CameraController : MonoBehaviour
 			if(SharedConfig.Advertisement.Available) {
 				SharedConfig.Advertisement.Show ();
 
-				adNews.SetActive (false);
+				if(adNews) {
+					adNews.SetActive (false);
+				}
 				yield break;
 			}
 			yield return new WaitForSeconds (5f);

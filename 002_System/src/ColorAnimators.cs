@@ -108,7 +108,7 @@ public static class ColorAnimators
 
 		// Turns time into a per-tick increment; ticks are 0.03 s, so the fade lasts about 0.1 ×
 		// time seconds, e.g. time 3 gives 1/9 per tick, 9 ticks ≈ 0.27 s.
-		time = 1f / time * 3f;
+		time = 1f / (time * 3f);
     
 		float t = 0;
     while (true) {

@@ -2,7 +2,7 @@
  * Lets a finger drag this object. A began touch that hits this collider, with nothing closer in
  * front, starts Move, which keeps the object under the finger while heldDown is true. Update feeds
  * the tracked finger's position into touchPosition each frame. It clears heldDown when that finger
- * lifts, which ends Move.
+ * lifts or its touch is canceled, which ends Move.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ public class Dragging : MonoBehaviour
 			if (t.phase == TouchPhase.Stationary || t.phase == TouchPhase.Moved)
 				stationaryMovedTouches.Add (t.fingerId, t.position);
 			
-			if (t.phase == TouchPhase.Ended)
+			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
 				endedTouches.Add (t.fingerId, t.position);
 		}
 		

@@ -71,8 +71,10 @@ public class FlurryController : MonoBehaviour
 		{
 			using (AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				AndroidJavaClass flurryAgent = new AndroidJavaClass("com.flurry.android.FlurryAgent");
-				flurryAgent.CallStatic("onStartSession", currentActivity, flurryAnalyticsID);
+				using (AndroidJavaClass flurryAgent = new AndroidJavaClass("com.flurry.android.FlurryAgent"))
+				{
+					flurryAgent.CallStatic("onStartSession", currentActivity, flurryAnalyticsID);
+				}
 
 				Debug.Log("Flurry(Android): " + flurryAnalyticsID);
 			}
@@ -89,8 +91,10 @@ public class FlurryController : MonoBehaviour
 		{
 			using (AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"))
 			{
-				AndroidJavaClass flurryAgent = new AndroidJavaClass("com.flurry.android.FlurryAgent");
-				flurryAgent.CallStatic("onEndSession", currentActivity);
+				using (AndroidJavaClass flurryAgent = new AndroidJavaClass("com.flurry.android.FlurryAgent"))
+				{
+					flurryAgent.CallStatic("onEndSession", currentActivity);
+				}
 			}
 		}
 	}

@@ -158,11 +158,17 @@ public class NewsSceneController : MonoBehaviour
             texture.LoadImage(filedata);
             if (!images.ContainsKey(filename))
                 images.Add(filename, texture);
+            else
+                Destroy(texture);
         }       
     }
 
     void OnDestroy()
     {
+        if (currentTexture != null)
+        {
+            Destroy(currentTexture);
+        }
         foreach (KeyValuePair<string, Texture> pair in images)
         {
             if (pair.Value != null)

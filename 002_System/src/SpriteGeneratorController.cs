@@ -145,8 +145,8 @@ public class SpriteGeneratorController : MonoBehaviour
   {
     for (int i = arr.Length-1; i > 0; i--)
     {
-      // Range(int, int) excludes its upper bound, so j never equals i.
-      int j = UnityEngine.Random.Range(0, i);
+      // Range(int, int) excludes its upper bound, so j runs from 0 to i.
+      int j = UnityEngine.Random.Range(0, i + 1);
       int t = arr[i];
       arr[i] = arr[j];
       arr[j] = t;

@@ -29,6 +29,7 @@ using System.Collections;
             LoadEventQueue();
 
             EventThread = new Thread(SendEventsThread);
+            EventThread.IsBackground = true;
             EventThread.Start();
 
             LogEvent(StartSessionEventName, string.Empty);
@@ -137,14 +138,14 @@ using System.Collections;
             lock (Events)
             {
                 json = AKJson.Encode(Events);
-            }
-            try
-            {
-                File.WriteAllText(path, json);
-            }
-            catch (Exception ex)
-            {
-                UnityEngine.Debug.LogWarning("FMPClient.SaveEventQueue():" + ex);
+                try
+                {
+                    File.WriteAllText(path, json);
+                }
+                catch (Exception ex)
+                {
+                    UnityEngine.Debug.LogWarning("FMPClient.SaveEventQueue():" + ex);
+                }
             }
         }
         public void LogEvent(string eventName, params string[] eventParams)
@@ -226,7 +227,7 @@ using System.Collections;
             try
             {
                 var ip = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
-                     var postData = string.Format(ip, ApplicationId, sourceName);
+                     var postData = string.Format(ip, ApplicationId, Uri.EscapeDataString(sourceName));
                 long startOffset = destination.Length;
                 long length = 0;
 
@@ -286,7 +287,7 @@ using System.Collections;
                 try
                 {
                     var ip = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
-                     var postData = string.Format(ip, ApplicationId, sourceName);
+                     var postData = string.Format(ip, ApplicationId, Uri.EscapeDataString(sourceName));
                     Download(postData, destination, 5000, onComplete, onProgress);
                 }
                 finally

@@ -104,10 +104,12 @@ namespace System.Threading.Tasks
 		{
 			var ret = new Task (() => continuationAction (this));
 
-			_continuations.Add (() => ret.Start (scheduler));
-
-			if (Status == TaskStatus.RanToCompletion)
-				ret.Start (scheduler);
+			lock (_continuations) {
+				if (IsCompleted)
+					ret.Start (scheduler);
+				else
+					_continuations.Add (() => ret.Start (scheduler));
+			}
 
 			return ret;
 		}
@@ -121,10 +123,12 @@ namespace System.Threading.Tasks
 		{
 			var ret = new Task<TResult> (() => continuationFunction (this));
 
-			if (Status == TaskStatus.RanToCompletion)
-				ret.Start (scheduler);
-			else
-				_continuations.Add (() => ret.Start (scheduler));
+			lock (_continuations) {
+				if (IsCompleted)
+					ret.Start (scheduler);
+				else
+					_continuations.Add (() => ret.Start (scheduler));
+			}
 
 			return ret;
 		}
@@ -139,17 +143,33 @@ namespace System.Threading.Tasks
 
 					RunContinuations ();
 				} catch (Exception e) {
+					Exception = new Exception ("Task Unhandled Exception.", e);
+
 					Status = TaskStatus.Faulted;
 
-					Exception = new Exception ("Task Unhandled Exception.", e);
+					RunContinuations ();
 				}
 			}
 		}
 
 		protected void RunContinuations ()
 		{
-			foreach (var a in _continuations)
-				a ();
+			lock (_continuations)
+				foreach (var a in _continuations)
+					a ();
+		}
+
+		/// <summary>
+		/// Takes on the fault of a task this one waits for, so this one completes too.
+		/// </summary>
+		internal bool TakeFault (Task other)
+		{
+			if (other.Status != TaskStatus.Faulted)
+				return false;
+			Exception = other.Exception;
+			Status = TaskStatus.Faulted;
+			RunContinuations ();
+			return true;
 		}
 
 		public static Task Delay (TimeSpan delay)
@@ -217,10 +237,12 @@ namespace System.Threading.Tasks
 		public Task<TNewResult> ContinueWith<TNewResult> (Func<Task<TResult>, TNewResult> continuationFunction, TaskScheduler scheduler)
 		{
 			var ret = new Task<TNewResult> (() => continuationFunction (this));
-			if (Status == TaskStatus.RanToCompletion)
-				ret.Start (scheduler);
-			else
-				_continuations.Add (() => ret.Start (scheduler));
+			lock (_continuations) {
+				if (IsCompleted)
+					ret.Start (scheduler);
+				else
+					_continuations.Add (() => ret.Start (scheduler));
+			}
 
 			return ret;
 		}

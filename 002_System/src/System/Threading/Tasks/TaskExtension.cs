@@ -27,16 +27,18 @@ namespace System.Threading.Tasks {
 
   public class _UnwrappedTask<TResult> : Task<TResult> {
     /// <summary>
-    /// Completes only when the inner task finishes, copying its Result, so this task stands for the
-    /// whole chain.
+    /// Completes only when the inner task finishes, copying its Result (or the fault of either task),
+    /// so this task stands for the whole chain.
     /// </summary>
     public _UnwrappedTask (Task<Task<TResult>> other) : base (null)
     {
       other.ContinueWith (t => {
+        if (TakeFault (t)) return;
         // Reading Result here throws if the outer task produced a null inner task.
         t.Result.ToString();
         Task<TResult> tt2 = t.Result;
         tt2.ContinueWith (ttt => {
+          if (TakeFault (ttt)) return;
           Result = ttt.Result;
           Status = TaskStatus.RanToCompletion;
           RunContinuations ();
@@ -63,9 +65,11 @@ namespace System.Threading.Tasks {
     public _UnwrappedTask (Task<Task> other) : base (null)
     {
       other.ContinueWith (t => {
+        if (TakeFault (t)) return;
         t.Result.ToString();
         Task tt2 = t.Result;
         tt2.ContinueWith (ttt => {
+          if (TakeFault (ttt)) return;
           Status = TaskStatus.RanToCompletion;
           RunContinuations ();
         });
