@@ -1,5 +1,5 @@
 // Stand-in for the FMP analytics server, written from FMPClient's calls
-// (002_System/src/System/FMPClient.cs). The game reaches it through HTTP_PROXY, so the
+// (Assembly-CSharp/src/System/FMPClient.cs). The game reaches it through HTTP_PROXY, so the
 // requests arrive in absolute form (GET http://analytics.example/FMP/... HTTP/1.1).
 using System;
 using System.IO;
