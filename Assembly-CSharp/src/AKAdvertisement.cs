@@ -13,8 +13,8 @@ public class AKAdvertisement
     private bool debug;
     private string pubId = string.Empty;
     private int advOrientation = 1;
-    private int position_1 = 80;
-    private int position_2 = 1;
+    private int verticalGravity = 80;
+    private int horizontalGravity = 1;
 
     public AKAdvertisement(Dictionary<string, string> options, string adBannerContentProvider)
     {
@@ -127,7 +127,7 @@ public class AKAdvertisement
         {
             layout = new AndroidJavaObject("android.widget.LinearLayout", currentActivity);
             layout.Call("setOrientation", advOrientation);
-            layout.Call("setGravity", position_1 | position_2);
+            layout.Call("setGravity", verticalGravity | horizontalGravity);
 
             AndroidJavaClass layoutParams = new AndroidJavaClass("android.view.ViewGroup$LayoutParams");
             int match_parent = layoutParams.GetStatic<int>("MATCH_PARENT");

@@ -27,7 +27,7 @@ public class AdNewsController : MonoBehaviour {
 				// same article.
 				System.Random rnd = new System.Random ((int)Time.realtimeSinceStartup);
 				index = rnd.Next (0, SharedConfig.newsBanner.Articles.Count);
-				MyUpdate (index);
+				ShowArticle (index);
 				// Shows one article once it arrives, then stops polling; until then it checks
 				// every 2 seconds.
 				yield break;
@@ -36,7 +36,7 @@ public class AdNewsController : MonoBehaviour {
 		}
 	}
 
-	public void MyUpdate (int index)
+	public void ShowArticle (int index)
 	{
 		articles = SharedConfig.newsBanner.Articles;
 		if(articles.Count > 0) {

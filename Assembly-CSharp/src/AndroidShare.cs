@@ -41,8 +41,8 @@ public class AndroidShare
                 {
                     using (AndroidJavaClass htmlClass = new AndroidJavaClass("android.text.Html"))
                     {
-                        AndroidJavaObject heyho = htmlClass.CallStatic<AndroidJavaObject>("fromHtml", body);
-                        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), heyho);
+                        AndroidJavaObject htmlBody = htmlClass.CallStatic<AndroidJavaObject>("fromHtml", body);
+                        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), htmlBody);
                     }
                 }
                 else

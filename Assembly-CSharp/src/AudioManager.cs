@@ -94,9 +94,9 @@ public class AudioManager : MonoBehaviour {
 		// Only these two scenes bulk-preload the shared game sounds; elsewhere clips load lazily
 		// on first use.
 		if(Application.loadedLevelName == "TrainGame" || Application.loadedLevelName == "FindGame") {
-			Object [] die = Resources.LoadAll("Sounds/game", typeof(AudioClip));
+			Object [] clips = Resources.LoadAll("Sounds/game", typeof(AudioClip));
 
-			foreach (Object m in die) {
+			foreach (Object m in clips) {
 				if(!soundsDict.ContainsKey (m.name)){
 					soundsDict.Add (m.name, (AudioClip)m);
 				}

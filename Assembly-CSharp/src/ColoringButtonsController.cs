@@ -27,7 +27,7 @@ public class ColoringButtonsController : MonoBehaviour
 	}
 	void Start()
 	{
-		UpadteColoringButtons ();
+		UpdateColoringButtons ();
 		UpdateEmitters ();
 		if (!PurchaseManager.fullVersion) {
 			StartCoroutine(StartAutoColoring(7f));
@@ -88,7 +88,7 @@ public class ColoringButtonsController : MonoBehaviour
 		}
 	}
 
-	private void UpadteColoringButtons()
+	private void UpdateColoringButtons()
 	{
 		for (int i = 0; i < coloringButtons.Length; i++) {
 

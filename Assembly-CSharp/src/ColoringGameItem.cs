@@ -2,8 +2,8 @@
  * Drives one paintable item in the colouring game. The caller first calls Init with a start
  * colour, the index of the target palette entry and a callback, then sends colour presses through
  * AddColor. AddColor moves the sprite colour one step toward the pressed colour on each call and
- * snaps to the target once the colour comes close enough. AddColor1 is a second path: it blends in
- * HSL space, plays a sound graded by how close the colour is, and then checks for the nearest
+ * snaps to the target once the colour comes close enough. AddColorInHsl is a second path: it blends
+ * in HSL space, plays a sound graded by how close the colour is, and then checks for the nearest
  * palette entry. Both paths fire the callback on a match, and tapping the item's collider replays
  * its animation.
  */
@@ -158,7 +158,7 @@ public class ColoringGameItem : MonoBehaviour
     /// The byte differences are promoted to int, so negative differences square correctly:
     /// (255,0,0) against (200,0,0) gives 55² = 3025.
     /// </summary>
-    public float GetColorSquadDistance(Color32 c1, Color32 c2)
+    public float GetColorSquaredDistance(Color32 c1, Color32 c2)
     {
         float distance = Mathf.Pow((float)(c1.r-c2.r), 2)+Mathf.Pow((float)(c1.g-c2.g), 2)+Mathf.Pow((float)(c1.b-c2.b), 2);
         return distance;
@@ -214,7 +214,7 @@ public class ColoringGameItem : MonoBehaviour
         var cv = Rule.ctov(sprite.color);
         var newcv = Rule.ctov(color);
 
-        var differnce = newcv  - cv;
+        var difference = newcv  - cv;
         var speed = 150f;
 
         Vector3 testColor;
@@ -223,7 +223,7 @@ public class ColoringGameItem : MonoBehaviour
 
         // For example, a deltaTime of 0.01 is raised to 0.02 s, giving a step of 3, so any
         // difference under 3 counts as low.
-        bool lowStep = differnce.magnitude < frame * speed;
+        bool lowStep = difference.magnitude < frame * speed;
 
         if (lowStep)
         {
@@ -232,7 +232,7 @@ public class ColoringGameItem : MonoBehaviour
         else
         {
             //region direct
-            var dv = differnce.normalized;
+            var dv = difference.normalized;
 
             var relatedRules = rules.Where(it => Rule.ceqc(it.toc, color));
 
@@ -286,13 +286,13 @@ public class ColoringGameItem : MonoBehaviour
 
     }
 
-    public void AddColor1(Color32 color)
+    public void AddColorInHsl(Color32 color)
     {
         // Saturation and lightness move 10% of the way toward the added colour, and hue moves by 6
         // degrees (see NewColor).
         itemColor = NewColor(sprite.color, color, 0.1f, 6f);///сравнивать цвет после замеса
 
-        float d = GetColorSquadDistance(itemColor, RightItemColor.ColorRGB);
+        float d = GetColorSquaredDistance(itemColor, RightItemColor.ColorRGB);
         // A sound plays only when the band index changes, so repeated presses within one band stay
         // silent.
         int soundIndex = GetSoundIndex(d);
@@ -408,7 +408,7 @@ public class ColoringGameItem : MonoBehaviour
         float[] distances = new float[GameColors.coloringColors.Count];
         for (int i = 0; i < distances.Length; i++)
         {
-            distances[i] = GetColorSquadDistance(sprite.color, GameColors.coloringColors[i].ColorRGB);
+            distances[i] = GetColorSquaredDistance(sprite.color, GameColors.coloringColors[i].ColorRGB);
         }
 
         float minDistance = distances[0];

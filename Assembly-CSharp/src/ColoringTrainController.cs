@@ -80,7 +80,7 @@ public class ColoringTrainController : MonoBehaviour
 				OnNextWagon();
 			}
 			else if (myTransform.position.x >= maxRightX) {
-				StopTrian();
+				StopTrain();
 				// The timer is only checked here, so a round that has started always finishes
 				// before the level ends.
 				if (isTimerEnd) {
@@ -109,7 +109,7 @@ public class ColoringTrainController : MonoBehaviour
 		locomotive.StartMovingAnimation();
 	}
 
-	private void StopTrian()
+	private void StopTrain()
 	{
 		isMoving = false;
 		foreach (var item in wagons) {
@@ -232,7 +232,7 @@ public class ColoringTrainController : MonoBehaviour
 	{
 		// Stopping first clears isMoving, so CurrentItem returns this wagon's item for the calls
 		// that follow.
-		StopTrian ();
+		StopTrain ();
 		SayCurrentItemColor ();
 		buttons.ButtonsOnOff (true);
 		buttons.SetCurrentColorParts(CurrentItem.RightItemColor.ColorParts);

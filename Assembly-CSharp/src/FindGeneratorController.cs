@@ -38,7 +38,7 @@ public class FindGeneratorController : MonoBehaviour
     private List<FindGameItem> all = new List<FindGameItem>();
     private List<FindGameItem> del = new List<FindGameItem>();
     private List<GameColors.Colors> gameColors = new List<GameColors.Colors>();
-    private GameColors.Colors lCl;
+    private GameColors.Colors lastGameColor;
 
     public GameColors.Colors CurrentGameColor { get; set; }
 
@@ -89,7 +89,7 @@ public class FindGeneratorController : MonoBehaviour
         }
         while (loopFlag);
 
-        lCl = CurrentGameColor;
+        lastGameColor = CurrentGameColor;
 
         StartLightAnimation();
         StartCoroutine(SayColor(1f));
@@ -122,11 +122,11 @@ public class FindGeneratorController : MonoBehaviour
             }
             // The new target must also differ from the previous one, which needs at least two
             // colours with two items each.
-            if (count < 2 || lCl == CurrentGameColor)
+            if (count < 2 || lastGameColor == CurrentGameColor)
                 loopFlag = true;
         }
         while (loopFlag);
-        lCl = CurrentGameColor;
+        lastGameColor = CurrentGameColor;
 
         StartLightAnimation();
         AudioManager.Instance.PlayClip(string.Format("nice_{0}", Random.Range(1, 6)));

@@ -44,10 +44,10 @@ public class NewsSceneController : MonoBehaviour
                 }
             }
         }
-        MyUpdate(true, index);        
+        ShowArticle(true, index);        
     }
 
-    public void MyUpdate(bool start, int ind)
+    public void ShowArticle(bool start, int ind)
     {
         articles = SharedConfig.news.Articles;
 
@@ -106,7 +106,7 @@ public class NewsSceneController : MonoBehaviour
         {           
             // index keeps growing and is reduced modulo the count, so paging wraps around.
             index = index + 1;
-            MyUpdate(false, index % articles.Count);
+            ShowArticle(false, index % articles.Count);
         }
     }
 
@@ -117,7 +117,7 @@ public class NewsSceneController : MonoBehaviour
             // Adding Count before the modulo keeps the result non-negative when stepping back from
             // 0.
             index = index - 1 + articles.Count;
-            MyUpdate(false, index % articles.Count);
+            ShowArticle(false, index % articles.Count);
         }
     }
 

@@ -13,7 +13,7 @@ public class SpriteGeneratorController : MonoBehaviour
   public GameObject template;
   public tk2dSprite bg;
   
-  private int[] ii;
+  private int[] slotOrder;
   private int n;
   private bool showAllSprites;
   private bool buttonPressedOnce;
@@ -33,14 +33,14 @@ public class SpriteGeneratorController : MonoBehaviour
   {
     bg.color = GameColors.backgroundColors[(int)GameColors.CurrentColor];
     
-    // ii maps reveal order to slot: picture n goes to positions[ii[n]], so SpriteCount must not
-    // exceed the five positions.
-    ii = new int[SpriteCount];
+    // slotOrder maps reveal order to slot: picture n goes to positions[slotOrder[n]], so SpriteCount
+    // must not exceed the five positions.
+    slotOrder = new int[SpriteCount];
     for (int i = 0; i < SpriteCount; i++) 
     {
-      ii[i] = i;
+      slotOrder[i] = i;
     }
-    Shuffle(ii);
+    Shuffle(slotOrder);
     
     float sayColorTime = AudioManager.Instance.GetAudioClipLength(GameColors.CurrentColor.ToString());
     // The first picture waits until the colour name has finished playing, plus the constTime gap.
@@ -103,8 +103,8 @@ public class SpriteGeneratorController : MonoBehaviour
   {
     // Writes into the shared positions array so the copy passed to Instantiate carries this
     // object's depth.
-    positions[ii[n]].z = transform.position.z;
-    var go = (GameObject) Instantiate(template, positions[ii[n]], Quaternion.identity);
+    positions[slotOrder[n]].z = transform.position.z;
+    var go = (GameObject) Instantiate(template, positions[slotOrder[n]], Quaternion.identity);
     var s = go.GetComponent<tk2dSprite>();
     var c = go.GetComponent<ColorGameItem>();
     // Sprite names and Ids are 1-based while n is 0-based.
@@ -122,16 +122,16 @@ public class SpriteGeneratorController : MonoBehaviour
     {
       ShowSprite();
     }
-    EnabledButtons();
+    EnableButtons();
   }
   
   private IEnumerator Wait(float delay)
   {
     yield return new WaitForSeconds(delay);
-    EnabledButtons();
+    EnableButtons();
   }
   
-  private void EnabledButtons()
+  private void EnableButtons()
   {
     var allButtons = FindObjectsOfType(typeof(tk2dButton)).Cast<tk2dButton>().ToList();
     

@@ -61,14 +61,14 @@ using System.Collections;
                     }
                     else
                     {
-                        string postData = null;
+                        string url = null;
                         try
                         {
                             var eventParam = evnt["eventParam"];
                             if (eventParam.Length > 1500)
                                 eventParam = eventParam.Remove(1500);
-                            postData = string.Format("http://analytics.example/FMP/EventLog?applicationId={0}&clientId={1}&eventName={2}&clientTime={3}&eventParam={4}", ApplicationId, ClientId, evnt["eventName"], evnt["clientTime"], eventParam); 
-                            if (Download(postData, new MemoryStream(), 99999, () => { }, null))
+                            url = string.Format("http://analytics.example/FMP/EventLog?applicationId={0}&clientId={1}&eventName={2}&clientTime={3}&eventParam={4}", ApplicationId, ClientId, evnt["eventName"], evnt["clientTime"], eventParam); 
+                            if (Download(url, new MemoryStream(), 99999, () => { }, null))
                             {
                                 lock (Events)
                                 {
@@ -182,8 +182,8 @@ using System.Collections;
         public void LogView(params string[] eventParams) { LogEvent("View", eventParams); }
         public bool DownloadConfig(double timeout, Action<string> onComplete)
         {
-            var postData = string.Format("http://analytics.example/FMP/ApplicationSettingsJson?ApplicationId={0}&ClientId={1}", ApplicationId, ClientId);
-            return DownloadBytes(postData, timeout, (bytes) =>
+            var url = string.Format("http://analytics.example/FMP/ApplicationSettingsJson?ApplicationId={0}&ClientId={1}", ApplicationId, ClientId);
+            return DownloadBytes(url, timeout, (bytes) =>
                 {
                     onComplete(System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length));
                 });
@@ -191,8 +191,8 @@ using System.Collections;
 
         public bool DownloadAnnouncements(string lang, string location, double timeout, Action<byte[]> onComplete)
         {
-            var postData = string.Format("http://analytics.example/FMP/ApplicationAnnouncementsJson?ApplicationId={0}&Language={1}&Location={2}", ApplicationId, lang, location);
-            return DownloadBytes(postData, timeout, bytes =>
+            var url = string.Format("http://analytics.example/FMP/ApplicationAnnouncementsJson?ApplicationId={0}&Language={1}&Location={2}", ApplicationId, lang, location);
+            return DownloadBytes(url, timeout, bytes =>
                 {
                     onComplete(bytes);
                 });
@@ -226,12 +226,12 @@ using System.Collections;
         {
             try
             {
-                var ip = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
-                     var postData = string.Format(ip, ApplicationId, Uri.EscapeDataString(sourceName));
+                var urlFormat = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
+                     var url = string.Format(urlFormat, ApplicationId, Uri.EscapeDataString(sourceName));
                 long startOffset = destination.Length;
                 long length = 0;
 
-                var request = WebRequest.Create(postData) as HttpWebRequest;
+                var request = WebRequest.Create(url) as HttpWebRequest;
                 request.Method = "HEAD";
                 using (var response = request.GetResponse())
                 {
@@ -252,7 +252,7 @@ using System.Collections;
                 }
                 else
                 {
-                    request = WebRequest.Create(postData) as HttpWebRequest;
+                    request = WebRequest.Create(url) as HttpWebRequest;
                     request.Timeout = 5000;
               
                     if (0 < startOffset && startOffset < length)
@@ -286,9 +286,9 @@ using System.Collections;
             {
                 try
                 {
-                    var ip = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
-                     var postData = string.Format(ip, ApplicationId, Uri.EscapeDataString(sourceName));
-                    Download(postData, destination, 5000, onComplete, onProgress);
+                    var urlFormat = "http://analytics.example/FMP/ApplicationFile?applicationId={0}&fileName={1}";
+                     var url = string.Format(urlFormat, ApplicationId, Uri.EscapeDataString(sourceName));
+                    Download(url, destination, 5000, onComplete, onProgress);
                 }
                 finally
                 {
