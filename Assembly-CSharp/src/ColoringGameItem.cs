@@ -43,7 +43,7 @@ public class ColoringGameItem : MonoBehaviour
 
         public static Vector3 ctov(Color32 clr)
         {
-            return new Vector3((float)clr.r, (float)clr.g, (float)clr.b);
+            return new Vector3(clr.r, clr.g, clr.b);
         }
 
         public static bool ceqc(Color32 c1, Color32 c2)
@@ -67,7 +67,7 @@ public class ColoringGameItem : MonoBehaviour
 
         public static Color32 vtoc32(Vector3 v)
         {
-            return new Color32(clampToByte(v.x), clampToByte(v.y), clampToByte(v.z), (byte)255);
+            return new Color32(clampToByte(v.x), clampToByte(v.y), clampToByte(v.z), 255);
         }
     }
 
@@ -160,7 +160,7 @@ public class ColoringGameItem : MonoBehaviour
     /// </summary>
     public float GetColorSquaredDistance(Color32 c1, Color32 c2)
     {
-        float distance = Mathf.Pow((float)(c1.r-c2.r), 2)+Mathf.Pow((float)(c1.g-c2.g), 2)+Mathf.Pow((float)(c1.b-c2.b), 2);
+        float distance = Mathf.Pow(c1.r-c2.r, 2)+Mathf.Pow(c1.g-c2.g, 2)+Mathf.Pow(c1.b-c2.b, 2);
         return distance;
     }
 

@@ -37,8 +37,8 @@ public class ColoringScoreController : MonoBehaviour
 		Rect rect = new Rect (lt.x, lt.y, rb.x - lt.x, rb.y - lt.y);
 		// There are at least minCount columns, and enough of them to fit n in strCount rows. For
 		// example, n = 23 with strCount 5 gives ceil(4.6) = 5 columns, and n = 3 gives 4.
-		nx = Mathf.Max (minCount, Mathf.CeilToInt ((float)n / (float)strCount));
-		float nxf = rect.width / (float)nx;
+		nx = Mathf.Max (minCount, Mathf.CeilToInt ((float)n / strCount));
+		float nxf = rect.width / nx;
 		float nyf = rect.height / strCount;
 		// The slots fill left to right, then row by row. Because rb.y is below lt.y, the rect
 		// height and nyf are negative, so each row sits below the previous one.

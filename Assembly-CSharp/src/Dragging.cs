@@ -52,7 +52,7 @@ public class Dragging : MonoBehaviour
 			//handle began touches
 			foreach(KeyValuePair<int,Vector2> touch in beganTouches)
 			{
-				Ray ray = mainCamera.ScreenPointToRay((Vector3)touch.Value);
+				Ray ray = mainCamera.ScreenPointToRay(touch.Value);
 				RaycastHit hit;
 				// The second raycast stops rayDist short of this collider's hit, so it only finds
 				// colliders lying in front of it.
@@ -112,7 +112,7 @@ public class Dragging : MonoBehaviour
 
 	Vector3 ProjectInputToXY(float z)
 	{
-		Ray ray = mainCamera.ScreenPointToRay ((Vector3)touchPosition);
+		Ray ray = mainCamera.ScreenPointToRay (touchPosition);
 		Vector3 pos = new Vector3 (ray.origin.x + ray.direction.x * (ray.origin.z - z), ray.origin.y + ray.direction.y * (ray.origin.z - z), z);
 		return pos;
 	}

@@ -269,7 +269,7 @@ public class GameColors : MonoBehaviour
         rgb[1] = Mathf.Min(Mathf.Max(0.0f, rgb[1]), 255);
         rgb[2] = Mathf.Min(Mathf.Max(0.0f, rgb[2]), 255);
 
-        return new Color32((byte)rgb[0], (byte)rgb[1], (byte)rgb[2], (byte)255);
+        return new Color32((byte)rgb[0], (byte)rgb[1], (byte)rgb[2], 255);
     }
 
     /// <summary>
@@ -362,7 +362,7 @@ public class GameColors : MonoBehaviour
     {
         if (s == 0f)
         {
-			return new Color32((byte)(l * 255), (byte)(l * 255), (byte)(l * 255), (byte)255);
+			return new Color32((byte)(l * 255), (byte)(l * 255), (byte)(l * 255), 255);
         }
 
         float temp2 = 0;
@@ -406,7 +406,7 @@ public class GameColors : MonoBehaviour
                 rgb[i] = temp1;
             }
         }
-		return new Color32((byte)(rgb[0] * 255), (byte)(rgb[1] * 255), (byte)(rgb[2] * 255), (byte)255);
+		return new Color32((byte)(rgb[0] * 255), (byte)(rgb[1] * 255), (byte)(rgb[2] * 255), 255);
     }
     #endregion
 }

@@ -72,13 +72,12 @@ public class SkewAnimator : MonoBehaviour
 		
 		Vector3 S = Quaternion.Euler(0, 0, 45) * Vector3.up;
         Vector3 TL = Quaternion.Euler(0, 0, skewAngle/2) * S;
-        Vector3 TC = TL;
 
 		Vector3 size_diff;
 		// Ratio of the 45° diagonal rotated by half the skew to the unrotated one. At skewAngle 0
 		// it is (1,1,1), giving no change.
-		size_diff.x = TC.x / S.x;
-		size_diff.y = TC.y / S.y;
+		size_diff.x = TL.x / S.x;
+		size_diff.y = TL.y / S.y;
 		size_diff.z = 1;
 
 		rotation.transform.localRotation = Quaternion.Euler(0, 0, 45);

@@ -36,10 +36,9 @@ namespace System.Threading.Tasks {
         if (TakeFault (t)) return;
         // Reading Result here throws if the outer task produced a null inner task.
         t.Result.ToString();
-        Task<TResult> tt2 = t.Result;
-        tt2.ContinueWith (ttt => {
-          if (TakeFault (ttt)) return;
-          Result = ttt.Result;
+        t.Result.ContinueWith (inner => {
+          if (TakeFault (inner)) return;
+          Result = inner.Result;
           Status = TaskStatus.RanToCompletion;
           RunContinuations ();
         });
@@ -67,9 +66,8 @@ namespace System.Threading.Tasks {
       other.ContinueWith (t => {
         if (TakeFault (t)) return;
         t.Result.ToString();
-        Task tt2 = t.Result;
-        tt2.ContinueWith (ttt => {
-          if (TakeFault (ttt)) return;
+        t.Result.ContinueWith (inner => {
+          if (TakeFault (inner)) return;
           Status = TaskStatus.RanToCompletion;
           RunContinuations ();
         });
