@@ -88,7 +88,7 @@ public class ColoringGameItem : MonoBehaviour
     /// Ascending squared-distance bands for GetSoundIndex; the position of a band is the sound
     /// number.
     /// </summary>
-    int[] colorDistances = { 1800, 2000, 4000, 8000, 16000, 32000, 64000 };
+    int[] colorDistances = { minColorDistance, 2000, 4000, 8000, 16000, 32000, 64000 };
 
     System.Action onRightColor;
 

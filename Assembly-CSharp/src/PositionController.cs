@@ -49,7 +49,6 @@ public partial class PositionController : MonoBehaviour {
 
 		float rz = Screen.width / tk2dCamera.Instance.nativeResolutionWidth;
 		float cYPos1 = p2.y + p1.y * Camera.main.aspect;
-		float cXPos1 = p2.x + p1.x;
 
 		Vector3 position = transform.localPosition;
 		// An unknown side leaves the position unchanged.
