@@ -462,7 +462,7 @@ public class MenuTests : GameTest
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 
-	// The rules the jobs rest on.
+	// The rules the menu and the shell rest on.
 
 	[Fact]
 	public void ParentGateClosesOnAThirdDigitAndLetsNoWrongSumIn()
