@@ -47,9 +47,9 @@ public class AKSprite : MonoBehaviour {
 	}
 	
 	protected virtual Material GetMaterial() {
-		Shader glassShader = Shader.Find("tk2d/BlendVertexColor");
+		Shader vertexColorShader = Shader.Find("tk2d/BlendVertexColor");
 		if(!renderer.material) {
-			renderer.material = new Material(glassShader);
+			renderer.material = new Material(vertexColorShader);
 		}
 		return renderer.material;	
 	}

@@ -57,7 +57,7 @@ public class UnityTaskScheduler : MonoBehaviour
 				}
 			}
 			if (t != null) {
-				((InternalTaskScheduler)Default).MyTryExecute (t);
+				((InternalTaskScheduler)Default).Execute (t);
 			}
 		}
 	}
@@ -98,7 +98,7 @@ public class UnityTaskScheduler : MonoBehaviour
 			return false;
 		}
 
-		public void MyTryExecute (Task task)
+		public void Execute (Task task)
 		{
 			TryExecuteTask (task);
 		}

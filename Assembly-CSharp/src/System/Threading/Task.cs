@@ -91,7 +91,7 @@ namespace System.Threading.Tasks
 		public void Start (TaskScheduler scheduler)
 		{
 			if (Status == TaskStatus.Created) {
-				scheduler.MyQueueTask (this);
+				scheduler.InternalQueueTask (this);
 			}
 		}
 
@@ -312,7 +312,7 @@ namespace System.Threading.Tasks
 
 		protected abstract bool TryExecuteTaskInline (Task task, bool flag);
 
-		internal void MyQueueTask (Task task)
+		internal void InternalQueueTask (Task task)
 		{
 			QueueTask (task);
 		}
